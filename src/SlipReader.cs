@@ -118,7 +118,7 @@ namespace ReceiptView
 
         private XmlReader GetXsltReader()
         {
-            string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + @"OPOSPrint.xsl";
+            string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar + @"OPOSPrint.xsl";
             // The concatenation never yields null, so this branch is not reached; a missing file
             // throws in Create.
             if (location == null)
