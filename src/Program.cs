@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 
@@ -10,8 +11,12 @@ namespace ReceiptView
             if (!Directory.Exists(@"c:\temp\"))
                 Directory.CreateDirectory(@"c:\temp\");
 
-            // The first argument is the log file path; with no arguments this index throws before
-            // anything is written.
+            // The first argument is the log file path.
+            if (args.Length == 0)
+            {
+                Console.WriteLine("Usage: ReceiptView <path to log.xml>");
+                return;
+            }
             string source = args[0];
             string result = @"c:\temp\Receipt.html";
 

@@ -47,11 +47,18 @@ namespace ReceiptView
                     // Each line's InnerText is later parsed as its own XML document, so its text
                     // must hold escaped markup with one root element.
                     var receipts = nl.Cast<XmlNode>().Select(line => line.InnerText).ToArray();
-                    html = BuildImage(receipts);
+                    try
+                    {
+                        html = BuildImage(receipts);
+                    }
+                    catch (XmlException ex)
+                    {
+                        _error = ex;
+                    }
                 }
 
-                // An empty result covers both a load failure and a log without receipt lines; the
-                // stored load error decides which message is shown.
+                // An empty result covers a load failure, a receipt line that is not XML and a log
+                // without receipt lines; the stored error decides which message is shown.
                 if (string.IsNullOrWhiteSpace(html))
                     html = _error != null ? BuildErrorMessage() : "NO SLIP IMAGE FOUND";
 
@@ -106,7 +113,7 @@ namespace ReceiptView
                         XslCompiledTransform xslt = new XslCompiledTransform();
                         xslt.Load(xsltReader);
                         // A fresh XPathDocument is built per receipt; a line that is not
-                        // well-formed XML throws here, uncaught.
+                        // well-formed XML throws here, and AsHtml shows the error page.
                         xslt.Transform(new XPathDocument(xmlReader), null, html);
                     }
                 }

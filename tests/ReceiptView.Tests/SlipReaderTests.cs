@@ -32,6 +32,11 @@ namespace ReceiptView.Tests
 
             Assert.Contains("ERROR ON READING SLIP IMAGE.", html);
             Assert.Contains("System.Xml.XmlException", html);
+
+            html = new SlipReader("<POSLog xmlns='http://www.nrf-arts.org/IXRetail/namespace/'><ReceiptLine>TOTAL 3.20</ReceiptLine></POSLog>", "plain.xml").AsHtml;
+
+            Assert.Contains("ERROR ON READING SLIP IMAGE.", html);
+            Assert.Contains("System.Xml.XmlException", html);
         }
 
         [Fact]
