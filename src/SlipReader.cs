@@ -40,13 +40,13 @@ namespace ReceiptView
                 xmlns.AddNamespace("arts", "http://www.nrf-arts.org/IXRetail/namespace/");
                 // Only ReceiptLine elements in this namespace are collected; a log using another
                 // namespace yields none and falls through to the notice.
-                XmlNodeList nl = _logXml.SelectNodes("//arts:ReceiptLine", xmlns);
+                XmlNodeList receiptLines = _logXml.SelectNodes("//arts:ReceiptLine", xmlns);
                 string html = null;
-                if (nl != null)
+                if (receiptLines != null)
                 {
                     // Each line's InnerText is later parsed as its own XML document, so its text
                     // must hold escaped markup with one root element.
-                    var receipts = nl.Cast<XmlNode>().Select(line => line.InnerText).ToArray();
+                    var receipts = receiptLines.Cast<XmlNode>().Select(line => line.InnerText).ToArray();
                     try
                     {
                         html = BuildImage(receipts);
