@@ -80,10 +80,9 @@ namespace ReceiptView
         {
             // The source name is inserted without HTML encoding, so characters like < in the path
             // become markup.
-            string html = "<html><head><title>" + _sourceName + "</title></head><body>"
-                          + "<div style='font-family:Calibri'>" + _sourceName + "</div><hr />"
-                          + image + "</body></html>";
-            return html;
+            return "<html><head><title>" + _sourceName + "</title></head><body>"
+                   + "<div style='font-family:Calibri'>" + _sourceName + "</div><hr />"
+                   + image + "</body></html>";
         }
 
         private string BuildImage(IEnumerable<string> receipts)
@@ -125,7 +124,7 @@ namespace ReceiptView
 
         private XmlReader GetXsltReader()
         {
-            string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar + @"OPOSPrint.xsl";
+            string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar + "OPOSPrint.xsl";
             // The concatenation never yields null, so this branch is not reached; a missing file
             // throws in Create.
             if (location == null)
@@ -135,8 +134,7 @@ namespace ReceiptView
 
         private static XmlReader GetXmlReader(string xml)
         {
-            StringReader reader = new StringReader(xml);
-            return XmlReader.Create(reader);
+            return XmlReader.Create(new StringReader(xml));
         }
     }
 }
